@@ -61,8 +61,7 @@ namespace Updater.Tests
       writeFile(_updatePath, "app.dll", "new");
       writeFile(_updatePath, "sub/data.txt", "data");
       writeFile(_updatePath, "optional.txt", "optional");
-      writeConfig("<File CopyMode='CopyAlways'>app.dll</File><File CopyMode='CopyAlways'>sub/data.txt</File>"
-        + "<File CopyMode='CopyIfExists'>optional.txt</File>");
+      writeConfig(copyAlwaysEntries("app.dll sub/data.txt") + "<File CopyMode='CopyIfExists'>optional.txt</File>");
       writeFile(_installPath, "app.dll", "old");
       writeFile(_installPath, "stale/stale.txt", "stale");
       writeFile(_installPath, "Updater.exe.config", "kept");
