@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Remoting.Messaging;
 using System.Threading;
 using System.Windows.Forms;
 using Updater.Code;
@@ -25,13 +26,14 @@ namespace Updater.UIElements
       var helper = new UpdaterHelper();
       
       // Runs the update on a thread-pool thread so the form stays responsive. The callback closes
-      // the form once the update ends.
+      // the form once the update ends, or rethrows the exception that ended it.
       new Action<ParameterStorage, Action<int, string>>(helper.UpdateApplication).BeginInvoke(
         _parameters, statusHandler, callback, null);
     }
 
     void callbackHandler(IAsyncResult acyncResult)
     {
+      ((Action<ParameterStorage, Action<int, string>>)((AsyncResult)acyncResult).AsyncDelegate).EndInvoke(acyncResult);
       Invoke(new ThreadStart(() =>
       {
         Close();

@@ -84,6 +84,23 @@ namespace Updater.Tests
     }
 
     [Fact]
+    public void FailedUpdateEndsTheProgramWithItsError()
+    {
+      writeFile(_updatePath, "app.dll", "new");
+      writeFile(_updatePath, "extra.txt", "extra");
+      writeConfig(copyAlwaysEntries("app.dll"));
+      var arguments = string.Format("\"{0}\" PROCESSID -1 ZIPARCHIVEPATH \"{1}\" DESTINATIONPATH \"{2}\" APPLICATIONEXEPATH \"\"",
+        typeof(UpdaterHelper).Assembly.Location, _updatePath, _installPath);
+      var updater = Process.Start(new ProcessStartInfo("mono", arguments) { UseShellExecute = false, RedirectStandardError = true });
+
+      var error = updater.StandardError.ReadToEnd();
+
+      updater.WaitForExit();
+      Assert.NotEqual(0, updater.ExitCode);
+      Assert.Contains("Files in archive not match to config", error);
+    }
+
+    [Fact]
     public void MissingParameterThrows()
     {
       var error = Assert.Throws<TargetInvocationException>(() =>
