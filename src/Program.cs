@@ -11,7 +11,7 @@ namespace Updater
     private const string PROCESS_ID_IDENT = "PROCESSID";
     private const string ZIP_PATH_IDENT = "ZIPARCHIVEPATH";
     private const string DESTINATION_PATH_IDENT = "DESTINATIONPATH";
-    private const string APP_DESTINATION_PATH_IDENT = "APPLICATIONEXEPATH";
+    private const string APP_EXE_PATH_IDENT = "APPLICATIONEXEPATH";
     private const string APP_VERSION = "/VERSION";
     private const string DEF_EXCEPTION_PATTERN = "Parameter value is missing. Parameter name - {0}";
 
@@ -34,7 +34,7 @@ namespace Updater
       var processId = AppParamsHelper.FindParam(PROCESS_ID_IDENT, args);
       var zipPath = AppParamsHelper.FindParam(ZIP_PATH_IDENT, args);
       var destinationPath = AppParamsHelper.FindParam(DESTINATION_PATH_IDENT, args);
-      var appExePath = AppParamsHelper.FindParam(APP_DESTINATION_PATH_IDENT, args);
+      var appExePath = AppParamsHelper.FindParam(APP_EXE_PATH_IDENT, args);
 
       // All four values are required. The exe path may still be an empty string, which skips the
       // restart.
