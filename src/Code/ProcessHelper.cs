@@ -24,8 +24,7 @@ namespace Updater.Code
       Process processToKill;
       do
       {
-        var allProcesses = Process.GetProcesses();
-        processToKill = allProcesses.Where(a => a.Id == processId).FirstOrDefault();
+        processToKill = Process.GetProcesses().Where(a => a.Id == processId).FirstOrDefault();
         if (processToKill != null)
         {
           processToKill.Kill();

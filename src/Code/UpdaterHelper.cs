@@ -30,8 +30,7 @@ namespace Updater.Code
       var doc = XDocument.Load(pathToConfig);
       var listToCopy = XMLConfigParser.Instance.ParseFilesToCopy(doc);
 
-      var validationResult = validateUnzippedFolder(listToCopy, parameters.ZipContainerPath);
-      if (!validationResult)
+      if (!validateUnzippedFolder(listToCopy, parameters.ZipContainerPath))
       {
         throw new UpdaterExceptionBase("Files in archive not match to config");
       }
@@ -99,11 +98,9 @@ namespace Updater.Code
     {
       foreach (var fileToCopy in copyFilesList)
       {
-        var shouldBeCopied = true;
-
         // CopyIfExists entries only replace files already installed. Other entries are always
         // copied, and missing folders are created.
-        shouldBeCopied =
+        var shouldBeCopied =
           fileToCopy.CopyModeState != Enums.CopyMode.CopyIfExists ||
           (fileToCopy.CopyModeState == Enums.CopyMode.CopyIfExists && fileToCopy.IsFileExistsInFolder(pathToDestinationFolder));
 
@@ -164,16 +161,14 @@ namespace Updater.Code
         var filesInFolder = Directory.GetFiles(folderPath);
         foreach (var file in filesInFolder)
         {
-          var fileInfo = new FileInfo(file);
-          result.Add(fileInfo);
+          result.Add(new FileInfo(file));
         }
 
         var subdirs = Directory.GetDirectories(folderPath);
 
         foreach (var subDir in subdirs)
         {
-          var retrievedSubFolderFiles = getFilesInFolderRecursively(subDir);
-          result.AddRange(retrievedSubFolderFiles);
+          result.AddRange(getFilesInFolderRecursively(subDir));
         }
       }
 

@@ -42,8 +42,7 @@ namespace Updater.Code
           throw new UpdaterExceptionBase("Invalid config file format");
         }
 
-        var fileToCopy = parseFileToCopyElement(fileNode);
-        result.Add(fileToCopy);
+        result.Add(parseFileToCopyElement(fileNode));
       }
 
       return result;
@@ -51,8 +50,6 @@ namespace Updater.Code
 
     private FileToCopy parseFileToCopyElement(XElement fileNode)
     {
-      FileToCopy result = null;
-
       // CopyMode is required and must be CopyAlways or CopyIfExists, in any case.
       var copyModeAttrib = fileNode.Attributes().Where(a => a.Name.LocalName.ToUpper() == COPY_MODE_IDENT).FirstOrDefault();
       if (copyModeAttrib == null)
@@ -78,9 +75,7 @@ namespace Updater.Code
 
       // The element text becomes the relative path. It is checked against a folder only when it is
       // used.
-      result = new FileToCopy(fileNode.Value, copyMode);
-
-      return result;
+      return new FileToCopy(fileNode.Value, copyMode);
     }
   }
 }

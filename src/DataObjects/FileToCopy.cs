@@ -12,9 +12,7 @@ namespace Updater.DataObjects
   {
     public static bool IsFileExistsInFolder(string folderPath, string filePath)
     {
-      var pathInFolder = GetFilePathInFolder(folderPath, filePath);
-      bool isExists = File.Exists(pathInFolder);
-      return isExists;
+      return File.Exists(GetFilePathInFolder(folderPath, filePath));
     }
 
     /// <summary>
